@@ -122,24 +122,19 @@ public static class Program {
 			Add<Transform> ("NotReady", Vector3.zero, button.transform);
 		}
 		AdsManager ads = AdsManager.defaultManager;
+		Engine.Frame ();
+		Badges (buttons);
 
+		MonoBehaviour.print ("Holding fire");
+		GameManager.isPressed = true;
+		for (int frame = 0; frame < 35; frame++) {
+			turret.Fire ();
+			Engine.Frame ();
+		}
+		GameManager.isPressed = false;
+		MonoBehaviour.print ($"Fire released: {GameObject.FindGameObjectsWithTag ("Projectile").Length} projectiles flying");
 		for (int second = 1; second <= 12; second++) {
-			if (second == 1) {
-				MonoBehaviour.print ("Holding fire");
-				GameManager.isPressed = true;
-				for (int frame = 0; frame < 35; frame++) {
-					turret.Fire ();
-					Engine.Frame ();
-					if (frame == 0) {
-						Badges (buttons);
-					}
-				}
-				GameManager.isPressed = false;
-				MonoBehaviour.print ($"Fire released: {GameObject.FindGameObjectsWithTag ("Projectile").Length} projectiles flying, sounds {string.Join (" ", AudioSource.played.Select (c => c.name).Distinct ())}");
-				Engine.Run (0.3f);
-			} else {
-				Engine.Run (1f);
-			}
+			Engine.Run (1f);
 			Report (player, turret, transport);
 			if (second == 5) {
 				Badges (buttons);
@@ -157,7 +152,7 @@ public static class Program {
 			}
 		}
 		ads.ShowAdmobInterstitial ("Level2");
-		Engine.Run (0.1f);
+		Engine.Run (1.1f);
 		MonoBehaviour.print ($"Scene {SceneManager.GetActiveScene ().name}, coins {PlayerPrefs.GetInt ("TotCoin")}");
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for Google Mobile Ads (AdMob), an ad service that can't be had here: only the members that
-// AdsManager calls. A load answers on a later frame of the engine stand-in's loop; a shown ad is printed,
-// is no longer loaded and closes on a later frame, as for a user who watches it to the end.
+// AdsManager calls. A load answers on the next frame of the engine stand-in's loop; a shown ad is printed,
+// is no longer loaded and closes a second later, as for a user who watches it to the end.
 using System;
 using UnityEngine;
 
@@ -61,7 +61,7 @@ namespace GoogleMobileAds.Api {
 		public void Show () {
 			MonoBehaviour.print ($"AdMob {GetType ().Name} {adUnitId} shown");
 			loaded = false;
-			Engine.Later (Watched);
+			Engine.Later (Watched, 1f);
 		}
 
 		protected virtual void Watched () => OnAdClosed?.Invoke (this, EventArgs.Empty);

@@ -1,5 +1,5 @@
 // Stand-in for Unity Ads, an ad service that can't be had here: only the members that src/ calls. Its
-// placements are ready a frame after Initialize; a shown ad is printed and finishes on a later frame of the
+// placements are ready a frame after Initialize; a shown ad is printed and finishes a second later on the
 // engine stand-in's loop, as for a user who watches it to the end, and its placement is ready again after.
 using System;
 using System.Collections.Generic;
@@ -28,7 +28,7 @@ namespace UnityEngine.Advertisements {
 			Engine.Later (() => {
 				ready.Add (placementId);
 				showOptions?.resultCallback?.Invoke (ShowResult.Finished);
-			});
+			}, 1f);
 		}
 	}
 }

@@ -414,13 +414,12 @@ namespace UnityEngine.AI {
 }
 
 namespace UnityEngine.UI {
-	/// <summary>Keeps its value within minValue..maxValue.</summary>
+	/// <summary>Keeps the value set within minValue..maxValue.</summary>
 	public class Slider : MonoBehaviour {
-		float min, max = 1f, current;
+		float current;
+		public float minValue, maxValue = 1f;
 
-		public float minValue { get => min; set { min = value; this.value = current; } }
-		public float maxValue { get => max; set { max = value; this.value = current; } }
-		public float value { get => current; set => current = Math.Clamp (value, min, max); }
+		public float value { get => current; set => current = Math.Clamp (value, minValue, maxValue); }
 	}
 
 	public class Text : MonoBehaviour {
