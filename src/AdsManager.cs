@@ -253,6 +253,7 @@ public class AdsManager {
 			this.interstitial.OnAdClosed -= this.HandleOnAdClosed;
 
 			this.interstitial.OnAdLoaded -= this.HandleOnAdLoaded;
+			this.interstitial.Destroy ();
 
 			if (SceneToLoad.Length > 0) {
 				SceneManager.LoadScene (SceneToLoad);
@@ -295,6 +296,7 @@ public class AdsManager {
 			this.interstitial.OnAdClosed -= this.HandleOnAdClosed;
 
 			this.interstitial.OnAdLoaded -= this.HandleOnAdLoaded;
+			this.interstitial.Destroy ();
 
 			if (SceneToLoad.Length > 0) {
 				UnityEngine.SceneManagement.SceneManager.LoadScene (SceneToLoad);

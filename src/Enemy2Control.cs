@@ -55,7 +55,7 @@ public class Enemy2Control : MonoBehaviour {
 		if ((nav.remainingDistance > nav.stoppingDistance) && !isDead) {
 			nav.isStopped = false;
 			GetComponent<Animation> ().CrossFade (moveAnim.name);
-		} else if ((nav.remainingDistance <= nav.stoppingDistance) && !isAttack) {
+		} else if ((nav.remainingDistance <= nav.stoppingDistance) && !isAttack && !isDead) {
 			Collider[] colliders = Physics.OverlapSphere(transform.position, 1f);
 			foreach(Collider enemy in colliders){
 				// After 5 seconds, enemies bunched within 1 unit are sent toward the player with a

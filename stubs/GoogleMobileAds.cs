@@ -64,6 +64,8 @@ namespace GoogleMobileAds.Api {
 			Engine.Later (Watched, 1f);
 		}
 
+		public void Destroy () => loaded = false;
+
 		protected virtual void Watched () => OnAdClosed?.Invoke (this, EventArgs.Empty);
 	}
 

@@ -170,6 +170,9 @@ public class SceneTests {
 		Engine.Run (3.05f);
 		Assert.Equal (80f, player.health.value);
 		Assert.Equal (2, AudioSource.played.Count (c => c.name == "Attack"));
+		enemy.Deadth ();
+		Engine.Run (1.9f);
+		Assert.Equal (80f, player.health.value);
 	}
 
 	[Fact]
