@@ -78,7 +78,7 @@ public class AdsManager {
 		this.rewardBasedVideo.OnAdLeavingApplication += this.HandleRewardBasedVideoLeftApplication;
 
 		// Loads the first rewarded video; later loads happen only after a close or reward.
-		this.RequestRewardBasededVideo ();
+		this.RequestRewardBasedVideo ();
 	}
 
 	public static AdsManager defaultManager{
@@ -337,7 +337,7 @@ public class AdsManager {
 	#endregion
 
 	#region Reward Video
-	private void RequestRewardBasededVideo(){
+	private void RequestRewardBasedVideo(){
 		AdRequest request = new AdRequest.Builder().Build();
 		rewardBasedVideo.LoadAd(request, admobRewardedID);
 	}
@@ -367,13 +367,13 @@ public class AdsManager {
 	public void HandleRewardBasedVideoClosed(object sender, EventArgs args){
 		_handler.Invoke (RewardedAdResult.Skipped);
 
-		RequestRewardBasededVideo ();
+		RequestRewardBasedVideo ();
 	}
 
 	public void HandleRewardBasedVideoRewarded(object sender, Reward args){
 		_handler.Invoke (RewardedAdResult.Finished);
 
-		RequestRewardBasededVideo ();
+		RequestRewardBasedVideo ();
 	}
 
 	public void HandleRewardBasedVideoLeftApplication(object sender, EventArgs args){
