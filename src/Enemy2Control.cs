@@ -21,7 +21,7 @@ public class Enemy2Control : MonoBehaviour {
 
 	public GameObject blood;
 
-	bool isAttack, iSAttackS;
+	bool isAttack, canPlayAttackSnd;
 	public bool isStop, isDead;
 
 	public float damage;
@@ -43,7 +43,7 @@ public class Enemy2Control : MonoBehaviour {
 		transform.GetChild (6).GetComponent<Renderer> ().materials[0].mainTexture = body [Random.Range (0, 5)];
 
 		isAttack = false;
-		iSAttackS = true;
+		canPlayAttackSnd = true;
 		isDead = false;
 		isStop = false;
 		isTurn = false;
@@ -95,7 +95,7 @@ public class Enemy2Control : MonoBehaviour {
 		}
 
 		// AttackSound blocks the sound for 2 seconds, so it plays on at most every other attack.
-		if (iSAttackS) {
+		if (canPlayAttackSnd) {
 			if (PlayerPrefs.GetString ("SoundOn") == "true") {
 				AudioSource.PlayClipAtPoint (attackSnd, Camera.main.transform.position);
 			}
@@ -122,9 +122,9 @@ public class Enemy2Control : MonoBehaviour {
 	}
 
 	IEnumerator AttackSound (){
-		iSAttackS = false;
+		canPlayAttackSnd = false;
 		yield return new WaitForSeconds (2f);
-		iSAttackS = true;
+		canPlayAttackSnd = true;
 	}
 
 	void OnCollisionEnter(Collision other){
