@@ -23,7 +23,7 @@ public class CheckDestination : MonoBehaviour {
 	void OnTriggerEnter(Collider other){
 		if (other.gameObject.tag == "stop") {
 			transform.parent.GetComponent<Move> ().isStop = true;
-			if (gameObject.name.ToString () == "ship") {
+			if (gameObject.name == "ship") {
 				transform.GetChild (0).GetComponent<NavMeshAgent> ().enabled = true;
 				transform.GetChild (0).transform.GetComponent<TankControl> ().enabled = true;
 			} else {
